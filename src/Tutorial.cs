@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class Tutorial : MonoBehaviour
+{
+    public List<string> texts;
+    /// <summary>
+    /// Index of the shown page; kept between 0 and the last index.
+    /// </summary>
+    int x = 0;
+
+    public void OnClickCloseButton()
+    {
+        this.gameObject.SetActive(false);
+    }
+
+    public void OnClickPreviousButton()
+    {
+        if (x > 0)
+        {
+            x -= 1;
+            transform.Find("Description").GetComponent<Text>().text = texts[x];
+        }
+    }
+
+    public void OnClickNextButton()
+    {
+        // An empty list gives Count - 1 of -1, so x never advances.
+        if (texts != null && x < texts.Count - 1)
+        {
+            x += 1;
+            transform.Find("Description").GetComponent<Text>().text = texts[x];
+        }
+    }
+    
+    // Start is called before the first frame update
+    void Start()
+    {
+        
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+}
