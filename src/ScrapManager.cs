@@ -112,7 +112,7 @@ public class ScrapManager : MonoBehaviour
             }
             else
             {
-                Instantiate(toSpawn, new Vector3(Random.Range(-maxCoord, maxCoord), 16, Random.Range(-maxCoord, maxCoord)), Quaternion.Euler(Vector3.zero));
+                Instantiate(toSpawn, getSpawnPosition(), Quaternion.Euler(Vector3.zero));
             }
         }
 
