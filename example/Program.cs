@@ -61,7 +61,7 @@ static class Program
         Play(0.5f);
         Input.Click();
         Play(60, () => RobotManager.instance.tasks.Count == 0);
-        Console.WriteLine($"{machine.Name} moved to {machine.transform.position}");
+        Console.WriteLine($"{machine.Name} moved to {machine.transform.position}; the crosshair was clicked at {destination}");
 
         Play(300, () => Landed<Scrap>() != null);
         var wreck = Landed<Scrap>();

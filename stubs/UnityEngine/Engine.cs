@@ -42,6 +42,7 @@ namespace UnityEngine
             foreach (GameObject obj in objects.ToList()) DestroyNow(obj);
             objects.Clear();
             destroying.Clear();
+            sceneToLoad = null;
             scene = name;
             sceneLoader(name);
         }
