@@ -60,6 +60,7 @@ static class Program
         Input.mousePosition = Camera.main.WorldToScreenPoint(destination);
         Play(0.5f);
         Input.Click();
+        Play(FrameTime);
         Play(60, () => RobotManager.instance.tasks.Count == 0);
         Console.WriteLine($"{machine.Name} moved to {machine.transform.position}; the crosshair was clicked at {destination}");
 
