@@ -77,7 +77,9 @@ static class Program
         Press(leftButton, ScrapManager.instance.OnLeftButtonClick);
         Console.WriteLine($"Tasks after the abort: {RobotManager.instance.tasks.Count}");
         ClickOn(wreck.gameObject);
-        Press(leftButton.GetComponent<Button>().interactable ? leftButton : rightButton, leftButton.GetComponent<Button>().interactable ? ScrapManager.instance.OnLeftButtonClick : ScrapManager.instance.OnRightButtonClick);
+        // Repaired where it can be, else scrapped.
+        bool repairable = leftButton.GetComponent<Button>().interactable;
+        Press(repairable ? leftButton : rightButton, repairable ? ScrapManager.instance.OnLeftButtonClick : ScrapManager.instance.OnRightButtonClick);
         Play(60, () => wreck == null);
         Console.WriteLine($"{wreck.name} is gone; machines: {Object.FindObjectsOfType<WorkingThing>().Length}");
 
@@ -93,12 +95,12 @@ static class Program
     }
 
     /// <summary>
-    /// Steps frames for the given game time or until the condition holds, printing the HUD every
-    /// 10 game seconds.
+    /// Steps frames for the given game time, until the condition holds or the game quits, printing
+    /// the HUD every 10 game seconds.
     /// </summary>
     static void Play(float seconds, Func<bool> until = null)
     {
-        for (float end = Time.time + seconds; Time.time < end && !(until?.Invoke() ?? false);)
+        for (float end = Time.time + seconds; Time.time < end && !Engine.quitRequested && !(until?.Invoke() ?? false);)
         {
             Engine.Step(FrameTime);
             if (Time.time >= nextReport && Resources_Handling.instance != null)
