@@ -26,7 +26,7 @@ namespace UnityEngine
 
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
         {
-            var copy = GameObject.Copy(original, null);
+            var copy = Instantiate(original);
             copy.transform.position = position;
             copy.transform.rotation = rotation;
             return copy;

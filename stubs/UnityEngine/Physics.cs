@@ -125,16 +125,15 @@ namespace UnityEngine
             if (gap > 1e-3f)
             {
                 speed += 9.81f * deltaTime;
-                float drop = Math.Min(gap, speed * deltaTime);
-                transform.position = new Vector3(p.x, p.y - drop, p.z);
-                if (gap - drop > 1e-3f)
+                if (speed * deltaTime < gap - 1e-3f)
                 {
+                    transform.position = new Vector3(p.x, p.y - speed * deltaTime, p.z);
                     resting = false;
                     return;
                 }
-                gap = 0;
             }
-            transform.position = new Vector3(p.x, transform.position.y - gap, p.z);
+            // Lands: the bottom is put on the support.
+            transform.position = new Vector3(p.x, p.y - gap, p.z);
             if (!resting)
             {
                 resting = true;
