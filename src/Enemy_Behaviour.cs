@@ -95,7 +95,7 @@ public class Enemy_Behaviour : MonoBehaviour
             {
                 if (lastShoot + timeBetweenShoot < Time.time)
                 {
-                    lastShoot = Time.time + timeBetweenShoot;
+                    lastShoot = Time.time;
                     var go = Instantiate(Bullet.prefab, this.transform.position + new Vector3(0, 0.5f, 0), Quaternion.identity);
                     go.GetComponent<Bullet>().target = target;
                     go.GetComponent<Bullet>().Damage = damage;

@@ -131,8 +131,8 @@ public class Robot : MonoBehaviour
                                 {
                                     Scrap scrap = currentTask.target.GetComponent<Scrap>();
 
-                                    // Plain scrap pays out 1 per tick, and the Scrap removes the
-                                    // task itself when it runs out.
+                                    // Plain scrap pays out at most 1 per tick, and the Scrap
+                                    // removes the task itself when it runs out.
                                     Resources_Handling.instance.scraps += scrap.ScrapMe(currentTask, 1);
                                 }
                                 break;

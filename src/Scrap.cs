@@ -50,14 +50,15 @@ public class Scrap : MonoBehaviour
     public int ScrapMe(Task task, int count)
     {
         // Scrapping shares repairStatus with repairing, so scrapping undoes repair progress one
-        // unit at a time.
+        // unit at a time. It pays what GetScrapeable drops by, so in all what the panel shows.
+        int scrapeable = GetScrapeable();
         repairStatus -= count;
         if (repairStatus <= 0)
         {
             RobotManager.instance.RemoveTask(task);
             Destroy(gameObject);
         }
-        return count;
+        return scrapeable - GetScrapeable();
     }
 
     private void OnMouseOver()

@@ -252,11 +252,20 @@ public class JobTests
         Game.Load();
         var turret = Game.Drop(ScrapManager.instance.Turret, 6, 6);
         var enemy = Game.Drop(ScrapManager.instance.Enemy, 6, 12);
+        float dropped = Time.time;
         Game.Run(20, () => enemy == null);
         Assert.True(enemy == null);
+        // Seen within 2 s, then shot every 1.5 s: the third shot kills it within 6 s.
+        Assert.True(Time.time - dropped < 6);
         Assert.True(turret.GetComponent<Ally_Behaviour>().Life < 10);
         var wreck = Object.FindObjectsOfType<Scrap>().Single();
         Assert.Equal("Scrap pile", wreck.name);
         Assert.True(Game.DistanceXZ(wreck.transform.position, new Vector3(6, 0, 12)) < 1);
+
+        // Out of the turret's view, an enemy hits the generator at 2, 3.5 and 5 s.
+        var generator = Game.Drop(ScrapManager.instance.Generator, -6, -6);
+        Game.Drop(ScrapManager.instance.Enemy, -6, -10);
+        Game.Run(6.3f);
+        Assert.Equal(7, generator.GetComponent<EnergyTruc>().Life);
     }
 }
