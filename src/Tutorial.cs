@@ -8,7 +8,7 @@ public class Tutorial : MonoBehaviour
     /// <summary>
     /// Index of the shown page; kept between 0 and the last index.
     /// </summary>
-    int x = 0;
+    int page = 0;
 
     public void OnClickCloseButton()
     {
@@ -17,20 +17,20 @@ public class Tutorial : MonoBehaviour
 
     public void OnClickPreviousButton()
     {
-        if (x > 0)
+        if (page > 0)
         {
-            x -= 1;
-            transform.Find("Description").GetComponent<Text>().text = texts[x];
+            page -= 1;
+            transform.Find("Description").GetComponent<Text>().text = texts[page];
         }
     }
 
     public void OnClickNextButton()
     {
-        // An empty list gives Count - 1 of -1, so x never advances.
-        if (texts != null && x < texts.Count - 1)
+        // An empty list gives Count - 1 of -1, so page never advances.
+        if (texts != null && page < texts.Count - 1)
         {
-            x += 1;
-            transform.Find("Description").GetComponent<Text>().text = texts[x];
+            page += 1;
+            transform.Find("Description").GetComponent<Text>().text = texts[page];
         }
     }
     
