@@ -7,21 +7,20 @@ using UnityEngine;
 public class Crosshair : MonoBehaviour
 {
     public GameObject target;
-    Vector3 tg = Vector3.zero;
+    Vector3 targetPos = Vector3.zero;
     void Update()
     {
-        // Ray limited to 100 units. On a miss the last hit point stays in tg.
-        if(Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out RaycastHit b, 100))
+        // Ray limited to 100 units. On a miss the last hit point stays in targetPos.
+        if(Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, 100))
         {
-            tg = b.point;
-            tg.y = 0.2f;
+            targetPos = hit.point;
+            targetPos.y = 0.2f;
 
-            var f = b.distance;
             // The marker grows with distance so it looks the same size on screen. At distance 40
             // the scale is 2, offset by (-1, 0, -1).
-            var scale = (Vector3.one/20)*f;
+            var scale = (Vector3.one/20)*hit.distance;
             scale.y = 0;
-            transform.position = tg - scale / 2;
+            transform.position = targetPos - scale / 2;
             scale.y = 1;
             transform.localScale = scale;
         }
@@ -40,7 +39,7 @@ public class Crosshair : MonoBehaviour
                 target = target, 
                 robotNeeded = target.GetComponent<WorkingThing>().Weight,
                 task = Task.TaskType.Move,
-                targetPos = tg
+                targetPos = targetPos
             });
             Destroy(this.gameObject);
             
