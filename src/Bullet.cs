@@ -35,7 +35,7 @@ public class Bullet : MonoBehaviour
     {
         Vector3 direction = target.transform.position - this.transform.position;
         transform.rotation = Quaternion.Euler(new Vector3(0, AngleBetween(target.transform.position, this.transform.position), 90));
-        this.transform.position += direction.normalized * (float) Speed * Time.deltaTime;
+        this.transform.position += direction.normalized * Speed * Time.deltaTime;
         // Within 1 unit counts as a hit. Clearing target first keeps the hit from being applied
         // twice.
         if(direction.sqrMagnitude < 1)
@@ -43,25 +43,25 @@ public class Bullet : MonoBehaviour
             GameObject tg = target;
             target = null;
             // Only the first matching component takes damage, in this order.
-            if (tg.TryGetComponent(out Ally_Behaviour m))
+            if (tg.TryGetComponent(out Ally_Behaviour ally))
             {
-                m.RemoveLife(Damage);
+                ally.RemoveLife(Damage);
                 
-            } else if (tg.TryGetComponent(out Enemy_Behaviour m1))
+            } else if (tg.TryGetComponent(out Enemy_Behaviour enemy))
             {
-                m1.RemoveLife(Damage);
+                enemy.RemoveLife(Damage);
             }
-            else if (tg.TryGetComponent(out Robot m2))
+            else if (tg.TryGetComponent(out Robot robot))
             {
-                m2.RemoveLife(Damage);
+                robot.RemoveLife(Damage);
             }
-            else if (tg.TryGetComponent(out Player m3))
+            else if (tg.TryGetComponent(out Player player))
             {
-                m3.RemoveLife(Damage);
+                player.RemoveLife(Damage);
             }
-            else if (tg.TryGetComponent(out EnergyTruc m4))
+            else if (tg.TryGetComponent(out EnergyTruc truc))
             {
-                m4.RemoveLife(Damage);
+                truc.RemoveLife(Damage);
             }
 
 
