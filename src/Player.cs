@@ -11,7 +11,7 @@ public class Player : MonoBehaviour
     /// </summary>
     public List<int> buildLevels;
     float lastTick = -1;
-    int lastHealthTick;
+    int healthTickCount;
     public List<int> requiredScraps = new List<int> {
         //shield, radar, generator, recycler, fuselage
         25, 50, 100, 150, 300
@@ -61,27 +61,27 @@ public class Player : MonoBehaviour
             var pos = Camera.main.WorldToScreenPoint(this.transform.position);
             var rec = Camera.main.pixelRect;
 
-            var v1 = Vector2.zero;
-            var v2 = Vector2.zero;
+            var pivot = Vector2.zero;
+            var anchor = Vector2.zero;
             // The pivot is picked so the window opens toward the centre of the screen, for example
             // leftward when the ship is on the right half.
             if (pos.x > rec.width/2)
             {
-                v1.x = 1;
+                pivot.x = 1;
             } else
             {
-                v2.x = 1;
+                anchor.x = 1;
             }
             if (pos.y > rec.height / 2)
             {
-                v1.y = 1;
+                pivot.y = 1;
             }
             else
             {
-                v2.x = 1;
+                anchor.x = 1;
             }
-            rt.pivot = v1;
-            rt.anchoredPosition = v2;
+            rt.pivot = pivot;
+            rt.anchoredPosition = anchor;
             rt.position = pos;
         }
         
@@ -103,34 +103,34 @@ public class Player : MonoBehaviour
             }
             if(buildLevels[3] == requiredScraps[3])
             {
-                int usedEnergy = Resources_Handling.instance.energy - Resources_Handling.instance.energyUsage;
+                int spareEnergy = Resources_Handling.instance.energy - Resources_Handling.instance.energyUsage;
                 // Integer division: 7 spare energy gives 2 scraps per 2 s tick. A deficit gives
                 // nothing.
-                usedEnergy = usedEnergy / 3;
-                if (usedEnergy > 0)
+                spareEnergy = spareEnergy / 3;
+                if (spareEnergy > 0)
                 {
-                    Resources_Handling.instance.scraps += usedEnergy;
+                    Resources_Handling.instance.scraps += spareEnergy;
                 }
             }
             // Never reset, so after 9 ticks (about 18 s) healing runs every 2 s tick.
-            lastHealthTick++;
-            if(lastHealthTick > 8 && buildLevels[0] == requiredScraps[0])
+            healthTickCount++;
+            if(healthTickCount > 8 && buildLevels[0] == requiredScraps[0])
             {
                 foreach(var en in GameObject.FindGameObjectsWithTag("EnergyTruc"))
                 {
                     // Ally and Robot come before EnergyTruc, so an object with more than one of
                     // these components heals only once.
-                    if(en.TryGetComponent<Ally_Behaviour>(out Ally_Behaviour m))
+                    if(en.TryGetComponent<Ally_Behaviour>(out Ally_Behaviour ally))
                     {
-                        m.Heal(1);
+                        ally.Heal(1);
                     }
-                    else if (en.TryGetComponent<Robot>(out Robot m2))
+                    else if (en.TryGetComponent<Robot>(out Robot robot))
                     {
-                        m2.Heal(1);
+                        robot.Heal(1);
                     }
-                    else if (en.TryGetComponent<EnergyTruc>(out EnergyTruc m3))
+                    else if (en.TryGetComponent<EnergyTruc>(out EnergyTruc truc))
                     {
-                        m3.Heal(1);
+                        truc.Heal(1);
                     }
                 }
             }
