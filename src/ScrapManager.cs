@@ -132,8 +132,7 @@ public class ScrapManager : MonoBehaviour
         if (selectedScrap.TryGetComponent(out WorkingThing _))
         {
             // A Move task is not made here; the crosshair is given the target instead.
-            GameObject Crosshair = Instantiate(crosshair);
-            Crosshair.GetComponent<Crosshair>().target = selectedScrap;
+            Instantiate(crosshair).GetComponent<Crosshair>().target = selectedScrap;
         }
         else if (selectedScrap.TryGetComponent(out Robot _))
         {
