@@ -38,9 +38,9 @@ public class Resources_Handling : MonoBehaviour
             lastTick = Time.time;
             // The query runs lazily, so each Sum below filters the tagged objects again. Tagged
             // objects without an EnergyTruc are skipped.
-            var enr = GameObject.FindGameObjectsWithTag("EnergyTruc").Where(x => x.TryGetComponent<EnergyTruc>(out EnergyTruc m));
-            energy = enr.Sum(x => x.GetComponent<EnergyTruc>().EnergyGeneration);
-            energyUsage = enr.Sum(x => x.GetComponent<EnergyTruc>().EnergyUsage);
+            var energyTrucs = GameObject.FindGameObjectsWithTag("EnergyTruc").Where(x => x.TryGetComponent<EnergyTruc>(out EnergyTruc _));
+            energy = energyTrucs.Sum(x => x.GetComponent<EnergyTruc>().EnergyGeneration);
+            energyUsage = energyTrucs.Sum(x => x.GetComponent<EnergyTruc>().EnergyUsage);
             // An energy deficit costs 1 scrap per second, never going below 0.
             if (energyUsage > energy)
             {
