@@ -38,7 +38,7 @@ public class RobotManager : MonoBehaviour
         // After a gap of more than 15 seconds the tick clock jumps forward instead of running
         // every missed tick.
         while (Time.time - lastTickTime > 15)
-            lastTickTime = Time.time; // only useful when starting the game and the tickTime is longer than Time.fixedDeltatTime.
+            lastTickTime = Time.time; // only useful when starting the game and the tickTime is longer than Time.fixedDeltaTime.
         // Catches up one tick per tickTime elapsed, so a long frame can run several ticks.
         while (lastTickTime < Time.time)
         {
